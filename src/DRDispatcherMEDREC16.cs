@@ -392,7 +392,7 @@ namespace DRAVEVIO.PCM.DRCON {
 						{
 							recordingInfo.TrigChannel				= "External";
 						}
-						else if (parameterTable.Contains("225V1"))
+						else if (comp == "")
 						{
 							try
 							{
@@ -472,6 +472,7 @@ namespace DRAVEVIO.PCM.DRCON {
 		/// <param name="state">Reference to the disturbance recorder state object</param>
 		public override void ExecuteManualTrig(DRState state)
 		{
+			base.State = state;
 			cw = state.CommunicationWrapper;
 			remoteTriggering();
 		}
