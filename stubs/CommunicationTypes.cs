@@ -113,11 +113,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 	}
 
 	/// <summary>
-	/// A device file: its type, its name and, once read, its bytes.
+	/// A device file: its name and, once read, its bytes.
 	/// </summary>
 	public class PCMFileDescription
 	{
-		private FileType	type;
 		private string		name;
 		private byte[]		bytes		= new byte[0];
 
@@ -126,7 +125,6 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 		/// </summary>
 		public PCMFileDescription(FileType type, string name)
 		{
-			this.type	= type;
 			this.name	= name;
 		}
 
