@@ -251,7 +251,11 @@ namespace DRAVEVIO.PCM.DRCON
 						state.CommunicationWrapper.EndSession();
 						endSessionCalled = true;
 					}
-					new PCMToolException(status.ToString()); 
+					// A failed manual trigger is thrown to the caller of ExecuteManualTrig, on whose
+					// thread it reports. The other jobs report from the wrapper's callbacks, where an
+					// upload still unlocks the recording after a failed transfer.
+					if (drJobType == DRJobType.ManualTrig)
+						throw new PCMToolException(status.ToString()); 
 				}
 
 				// A manual trigger is reported as finished from the status callback, with the
@@ -591,6 +595,8 @@ namespace DRAVEVIO.PCM.DRCON
 				}
 				catch ( Exception ex )
 				{
+					if (state != null && state.CommunicationWrapper != null)
+						state.CommunicationWrapper.EndSession();
 					throw new PCMToolException( ex );
 				}
 
@@ -623,6 +629,8 @@ namespace DRAVEVIO.PCM.DRCON
 				}
 				catch ( Exception ex )
 				{
+					if (state != null && state.CommunicationWrapper != null)
+						state.CommunicationWrapper.EndSession();
 					throw new PCMToolException( ex );
 				}
 

@@ -318,9 +318,7 @@ namespace DRAVEVIO.PCM.DRCON {
 						}
 						break;
 					default:
-						// This throws jobStatus from the base class, not fileJobStatus. The
-						// message therefore reflects the last parameter job.
-						throw new PCMToolException(jobStatus.ToString());
+						throw new PCMToolException(s.ToString());
 				}
 			}
 			else
@@ -1169,16 +1167,15 @@ namespace DRAVEVIO.PCM.DRCON {
 			// filler word odd number of analog channels in the file
 			if ((comtrade.AnalogChannelCount * this.header.TaskSamples) % 2 == 0)
 			{
-				// The "+ 2" inside the per-sample term adds 2 bytes per task sample on top of the
-				// analog words. The trailing RecordingLength*2 (or *4) term covers the per-block
-				// extra words.
+				// A block holds the analog words of its task samples, then the spare and the
+				// digital word: RecordingLength*4 bytes (or *6 with the filler word) in all.
 				ret = this.header.RecordingLength * this.header.TaskSamples *
-					(comtrade.AnalogChannelCount * 2 + 2) + this.header.RecordingLength * 2;
+					comtrade.AnalogChannelCount * 2 + this.header.RecordingLength * 4;
 			}
 			else
 			{
 				ret = this.header.RecordingLength * this.header.TaskSamples *
-					(comtrade.AnalogChannelCount*2 + 2) + this.header.RecordingLength * 4;
+					comtrade.AnalogChannelCount*2 + this.header.RecordingLength * 6;
 			}
 			return ret;
 		}

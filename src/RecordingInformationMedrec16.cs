@@ -240,6 +240,14 @@ namespace DRAVEVIO.PCM.DRCON
 			c15.ColumnName = "StationId";
 			c15.DefaultValue = "No-value";
 			dataTable.Columns.Add(c15);
+
+			DataColumn c16 = new DataColumn();
+			c16.DataType = System.Type.GetType("System.String");
+			c16.AllowDBNull = true;
+			c16.Caption = "IED Number";
+			c16.ColumnName = "IEDnumber";
+			c16.DefaultValue = "No-value";
+			dataTable.Columns.Add(c16);
 			
 			// Column names must match the strings used in CreateDataTableRows exactly. Renaming a
 			// column here without changing it there makes the indexer throw ArgumentException.

@@ -94,6 +94,13 @@ namespace DRAVEVIO.PCM.DRCON.Tests
 			Assert.Equal("North Station", row["StationId"]);
 			Assert.Equal("REC-7", row["RecorderId"]);
 			Assert.Equal("Feeder 1", row["ObjectId"]);
+
+			// A recording with an IED number has a column to write it to.
+			RecordingInformationMedrec16	info	= new RecordingInformationMedrec16();
+			info.RecordingIdentity	= 2;
+			info.IEDNumber			= "7";
+			info.CreateDataTableRows(table);
+			Assert.Equal("7", table.Rows[1]["IEDnumber"]);
 		}
 
 		[Fact]
@@ -112,9 +119,9 @@ namespace DRAVEVIO.PCM.DRCON.Tests
 			File.AppendAllText(Path.Combine(relay.Folder, "parameters.txt"), "225M3=1\n");
 			relay.AddRecording(1, 0, 1, 0, 1, 1, 0, 0, 0, 0);
 
-			connector.ExecuteManualTrig(relay.Ied);
+			Assert.Throws<PCMToolException>(delegate { connector.ExecuteManualTrig(relay.Ied); });
 
-			Assert.Equal(1, events);
+			Assert.Equal(0, events);
 			Assert.Equal("0001", relay.Recordings());
 		}
 
