@@ -27,7 +27,7 @@ namespace DRAVEVIO.PCM.DRCON
 		protected int			recordingLength;
 		protected int			extensionRecording;
 		protected int			usedAnalogChannels; 
-		protected TimeStamp		triggerPoint;
+		protected TimeStamp		triggeringTime;
 
 		/// <summary>
 		/// -1 means "no external trigger" until Parse finds the external bit.
@@ -75,7 +75,7 @@ namespace DRAVEVIO.PCM.DRCON
 		{
 			get
 			{
-                return triggerPoint;
+                return triggeringTime;
 			}
 		}
 
@@ -148,12 +148,12 @@ namespace DRAVEVIO.PCM.DRCON
 			// NetworkToHostOrder; for example, bytes 0x01 0x02 become 258.
 			BinaryReader br = new BinaryReader(new MemoryStream(fd.Bytes, 0, fd.Bytes.Length));
 
-			short temp = br.ReadInt16();		//2Byte - Reserved
+			br.ReadInt16();		//2Byte - Reserved
 			analogChannelTriggering = IPAddress.NetworkToHostOrder(br.ReadInt16());
-			temp = br.ReadInt16();				//2Byte - Reserved
+			br.ReadInt16();				//2Byte - Reserved
 			digitalChannelTriggering = IPAddress.NetworkToHostOrder(br.ReadInt16());
-			temp = br.ReadInt16();                 //2Byte - Reserved
-			byte temp1 = br.ReadByte();            //1Byte - Not in use
+			br.ReadInt16();                 //2Byte - Reserved
+			br.ReadByte();            //1Byte - Not in use
 			// Only the lowest bit marks an external trigger. TriggeringExternal is then 1;
 			// otherwise it stays -1.
 			miscTriggering = 0x01 & br.ReadByte(); //xxxxxxx1 = external trigging
@@ -162,34 +162,34 @@ namespace DRAVEVIO.PCM.DRCON
 			if (miscTriggering != 0)
 				TriggeringExternal=1;
 
-			temp = br.ReadInt16();                          //2Byte - Reserved
+			br.ReadInt16();                          //2Byte - Reserved
 			taskSamples = IPAddress.NetworkToHostOrder(br.ReadInt16());			//2Byte - Samples per task
-			temp = br.ReadInt16();                          //2Byte - Reserved
+			br.ReadInt16();                          //2Byte - Reserved
 			triggeringPoint= IPAddress.NetworkToHostOrder(br.ReadInt16());  //2Byte - Pretrigger length
-			temp = br.ReadInt16();									        //2Byte - Reserved
+			br.ReadInt16();									        //2Byte - Reserved
 			recordingLength = IPAddress.NetworkToHostOrder(br.ReadInt16()); //2Byte - Length of total recording in line periods
-			temp = br.ReadInt16();                                          //2Byte - Reserved
-			temp1= br.ReadByte(); extensionRecording = 0x01 & br.ReadByte();//1Byte - Not in use, 1Byte - Recording continues
+			br.ReadInt16();                                          //2Byte - Reserved
+			br.ReadByte(); extensionRecording = 0x01 & br.ReadByte();//1Byte - Not in use, 1Byte - Recording continues
 			
-			triggerPoint = new TimeStamp();
+			triggeringTime = new TimeStamp();
 			// Each time byte is masked to the bits its range needs, so unused high bits cannot
 			// give an out-of-range hour, minute, month or day.
-			triggerPoint.Hour = br.ReadByte() & 0x1F;									  //1Byte - Triggering time (Hours 0..23)
-			triggerPoint.Minutes  = (int)br.ReadByte() & 0x3F;							  //1Byte - Triggering time (Minutes 0..59)
+			triggeringTime.Hour = br.ReadByte() & 0x1F;									  //1Byte - Triggering time (Hours 0..23)
+			triggeringTime.Minutes  = br.ReadByte() & 0x3F;							  //1Byte - Triggering time (Minutes 0..59)
 			// The 16-bit value holds seconds and milliseconds together. It is read as unsigned so
 			// that values above 32767 stay positive. For example, 12345 gives 12.345 seconds.
 			ushort ms = (ushort)IPAddress.NetworkToHostOrder( br.ReadInt16() ); //2Byte - Triggering time (msec), 
-			triggerPoint.Seconds = ms / 1000m;
+			triggeringTime.Seconds = ms / 1000m;
 																						  //(includes seconds)
 
-			temp1 = br.ReadByte();                                  //1Byte - Reserved
+			br.ReadByte();                                  //1Byte - Reserved
 			
 			// The year byte counts from 2000 after masking to 7 bits. For example, 0x17 gives
 			// 2023.
-			triggerPoint.Year= 2000 + ((int)br.ReadByte() & 0x7F);						  //1Byte - Triggering time (Year 00..99) starts 2000
-			triggerPoint.Month = (int)br.ReadByte() & 0x0F;							  //1Byte - Triggering time (Month 1..12)
-			triggerPoint.Day = (int)br.ReadByte() & 0x1F;								  //1Byte - Triggering time (Day 1..31)
-			temp = br.ReadInt16();													//2Byte - Reserved
+			triggeringTime.Year= 2000 + (br.ReadByte() & 0x7F);						  //1Byte - Triggering time (Year 00..99) starts 2000
+			triggeringTime.Month = br.ReadByte() & 0x0F;							  //1Byte - Triggering time (Month 1..12)
+			triggeringTime.Day = br.ReadByte() & 0x1F;								  //1Byte - Triggering time (Day 1..31)
+			br.ReadInt16();													//2Byte - Reserved
 			usedAnalogChannels = IPAddress.NetworkToHostOrder(br.ReadInt16()); //2Byte - Number of analog channels
 		}
 	}
@@ -814,7 +814,7 @@ namespace DRAVEVIO.PCM.DRCON
 					string userName = ums.GetUserName();
 					setupCommunication(nsoSelectedObject);
 					state.NavigatorStructureObject = nsoSelectedObject;
-					PCMReservationInfo reservationInfo = state.CommunicationWrapper.BeginSession(nsoSelectedObject, "127.0.0.1", "DRCommDispatcher", userName);
+					state.CommunicationWrapper.BeginSession(nsoSelectedObject, "127.0.0.1", "DRCommDispatcher", userName);
 					activeDRDispatcher.PCMDRJobReadyEventHandler   = new PCMDRJobReadyEvent(this.JobReadyEventHandler);	
 					activeDRDispatcher.PCMDRJobStatusEventHandler  = new PCMDRJobStatusEvent(this.JobStatusHandler);
 					endSessionCalled = false;
@@ -870,7 +870,7 @@ namespace DRAVEVIO.PCM.DRCON
 					string userName = ums.GetUserName();
 					setupCommunication(nsoSelectedObject);
 					state.NavigatorStructureObject = nsoSelectedObject;
-					PCMReservationInfo reservationInfo = state.CommunicationWrapper.BeginSession(nsoSelectedObject, "127.0.0.1", "DRCommDispatcher", userName);
+					state.CommunicationWrapper.BeginSession(nsoSelectedObject, "127.0.0.1", "DRCommDispatcher", userName);
 					activeDRDispatcher.PCMDRJobReadyEventHandler   = new PCMDRJobReadyEvent(this.JobReadyEventHandler);	
 					activeDRDispatcher.PCMDRJobStatusEventHandler  = new PCMDRJobStatusEvent(this.JobStatusHandler);
 					endSessionCalled = false;
