@@ -145,18 +145,18 @@ namespace DRAVEVIO.PCM.DRCON {
 			}
 			state.CommunicationWrapper.StartParameterReadJob(descriptors, ParameterJobControl.Init);
 
-			bool sr	= false;
+			bool waitResult	= false;
 			if (isVLdialup == true)
 			{
 				// Dial-up waits 90 s for the reply; other links wait 10 s. A timeout becomes a
 				// "Timeout!" exception rather than a status event.
-				sr = singleShotEvent.WaitOne(90000, false);
+				waitResult = singleShotEvent.WaitOne(90000, false);
 			}
 			else
 			{
-                sr = singleShotEvent.WaitOne(10000, false);
+                waitResult = singleShotEvent.WaitOne(10000, false);
 			}
-			if (sr == true)
+			if (waitResult == true)
 			{
 				switch (this.jobStatus)
 				{
@@ -195,14 +195,14 @@ namespace DRAVEVIO.PCM.DRCON {
 				state.CommunicationWrapper.StartParameterReadJob(descriptors, ParameterJobControl.Init);
 				if (isVLdialup == true)
 				{
-					sr = singleShotEvent.WaitOne(90000, false);
+					waitResult = singleShotEvent.WaitOne(90000, false);
 				}
 				else
 				{
-                    sr = singleShotEvent.WaitOne(10000, false);
+                    waitResult = singleShotEvent.WaitOne(10000, false);
 				}
 				
-				if (sr == true)
+				if (waitResult == true)
 				{
 					switch(this.jobStatus)
 					{
@@ -279,16 +279,16 @@ namespace DRAVEVIO.PCM.DRCON {
 
 			cw.StartFileReadJob(headerFile, 0);
 
-			bool b = false;
+			bool headerWaitResult = false;
 			if (isVLdialup == true)
 			{
-				b = fileEvent.WaitOne(90000, false);
+				headerWaitResult = fileEvent.WaitOne(90000, false);
 			}
 			else
 			{
-				b = fileEvent.WaitOne(60000, false);
+				headerWaitResult = fileEvent.WaitOne(60000, false);
 			}
-			if (b == true)
+			if (headerWaitResult == true)
 			{
 				// fileJobStatus is volatile. It is written on the communication callback thread
 				// before fileEvent.Set, so it is read here only after the wait succeeds.
@@ -349,16 +349,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			
 			cw.StartParameterReadJob(mdescriptors, ParameterJobControl.Init);
 			
-			bool a = false;
+			bool waitResult = false;
 			if (isVLdialup == true)
 			{
-				a = readEvent.WaitOne(90000, false);
+				waitResult = readEvent.WaitOne(90000, false);
 			}
 			else
 			{
-				a = readEvent.WaitOne(60000, false);
+				waitResult = readEvent.WaitOne(60000, false);
 			}
-			if (a == true)
+			if (waitResult == true)
 			{
 				switch(parameterJobStatus)
 				{
@@ -442,7 +442,7 @@ namespace DRAVEVIO.PCM.DRCON {
 			{
 				throw new PCMToolException("Timeout!");
 			}
-			if (a == true)
+			if (waitResult == true)
 			{
 				// A recording count of 0 empties the table. The row built above is only a header
 				// view and is dropped when nothing is stored.
@@ -517,16 +517,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			}
 			
 			state.CommunicationWrapper.StartParameterWriteJob( descriptors, ParameterJobControl.Init );
-			bool sr							= false;
+			bool waitResult							= false;
 			if (isVLdialup == true)
 			{
-				sr = singleShotEvent.WaitOne( 90000, false );
+				waitResult = singleShotEvent.WaitOne( 90000, false );
 			}
 			else
 			{
-				sr = singleShotEvent.WaitOne( 10000, false );
+				waitResult = singleShotEvent.WaitOne( 10000, false );
 			}
-			if( sr )
+			if( waitResult )
 			{
 				switch( this.jobStatus )
 				{
@@ -624,16 +624,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			}
 
 			cw.StartParameterWriteJob( descriptors, ParameterJobControl.Init );
-			bool sr							= false;
+			bool waitResult							= false;
 			if (isVLdialup == true)
 			{
-				sr = singleShotEvent.WaitOne( 90000, false );
+				waitResult = singleShotEvent.WaitOne( 90000, false );
 			}
 			else
 			{
-				sr = singleShotEvent.WaitOne( 10000, false );
+				waitResult = singleShotEvent.WaitOne( 10000, false );
 			}
-			if( sr )
+			if( waitResult )
 			{
 				switch( this.jobStatus )
 				{
@@ -686,16 +686,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			}
 
 			cw.StartParameterWriteJob( descriptors, ParameterJobControl.Init );
-			bool sr							= false;
+			bool waitResult							= false;
 			if (isVLdialup == true)
 			{
-				sr = singleShotEvent.WaitOne( 90000, false );
+				waitResult = singleShotEvent.WaitOne( 90000, false );
 			}
 			else
 			{
-				sr = singleShotEvent.WaitOne( 10000, false );
+				waitResult = singleShotEvent.WaitOne( 10000, false );
 			}
-			if( sr )
+			if( waitResult )
 			{
 				switch( this.jobStatus )
 				{
@@ -911,17 +911,17 @@ namespace DRAVEVIO.PCM.DRCON {
 			// and anything else means it must be locked first.
 			for (i=0;i<4; i++)
 			{
-				bool	sr;
+				bool	waitResult;
 					
 				if (isVLdialup == true)
 				{
-					sr = readEvent.WaitOne(90000, false);
+					waitResult = readEvent.WaitOne(90000, false);
 				}
 				else
 				{
-					sr = readEvent.WaitOne(10000, false);
+					waitResult = readEvent.WaitOne(10000, false);
 				}
-				if (sr == true)
+				if (waitResult == true)
 				{		 
 					if (parameterJobStatus == ParameterJobStatus.OK)
 					{
@@ -1006,16 +1006,16 @@ namespace DRAVEVIO.PCM.DRCON {
 				
 					cw.StartParameterReadJob(descriptors, ParameterJobControl.Init);
 
-					bool a = false;
+					bool waitResult = false;
 					if (isVLdialup == true)
 					{
-						a = readEvent.WaitOne(90000, false);
+						waitResult = readEvent.WaitOne(90000, false);
 					}
 					else
 					{
-						a = readEvent.WaitOne(10000, false);
+						waitResult = readEvent.WaitOne(10000, false);
 					}
-					if (a == true)
+					if (waitResult == true)
 					{		 
 					
 						if (parameterJobStatus == ParameterJobStatus.OK)
@@ -1231,16 +1231,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			// A fixed 10 s pause before the unlock write. This blocks the calling callback thread.
 			System.Threading.Thread.Sleep(10000);
 			cw.StartParameterWriteJob(descriptors, ParameterJobControl.Init);
-			bool a = false;
+			bool waitResult = false;
 			if (isVLdialup == true)
 			{
-				a = writeEvent.WaitOne(90000, false);
+				waitResult = writeEvent.WaitOne(90000, false);
 			}
 			else
 			{
-				a = writeEvent.WaitOne(10000, false);
+				waitResult = writeEvent.WaitOne(10000, false);
 			}
-			if (a == true)
+			if (waitResult == true)
 			{		 
 				if (parameterJobStatus == ParameterJobStatus.OK)
 				{
@@ -1332,18 +1332,18 @@ namespace DRAVEVIO.PCM.DRCON {
 			{
 				singleShotEvent.Reset();
 				cw.StartParameterReadJob(descriptors, ParameterJobControl.Init);
-				bool a = false;
+				bool waitResult = false;
 				if (isVLdialup == true)
 				{
 					// This waits on readEvent, although the handlers set here signal through the
 					// base class events.
-					a = readEvent.WaitOne(90000, false);
+					waitResult = readEvent.WaitOne(90000, false);
 				}
 				else
 				{
-					a = readEvent.WaitOne(60000, false);
+					waitResult = readEvent.WaitOne(60000, false);
 				}
-				if (a == true)
+				if (waitResult == true)
 				{ 		 
 					if (parameterJobStatus == ParameterJobStatus.OK)
 					{
@@ -1429,16 +1429,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			{
 				readEvent.Reset();
 				cw.StartParameterReadJob(params2, ParameterJobControl.Init);
-				bool a = false;
+				bool waitResult = false;
 				if (isVLdialup == true)
 				{
-					a = readEvent.WaitOne(90000, false);
+					waitResult = readEvent.WaitOne(90000, false);
 				}
 				else
 				{
-					a = readEvent.WaitOne(60000, false);
+					waitResult = readEvent.WaitOne(60000, false);
 				}
-				if (a == true)
+				if (waitResult == true)
 				{ 		 
 					if (parameterJobStatus == ParameterJobStatus.OK)
 					{
@@ -1618,16 +1618,16 @@ namespace DRAVEVIO.PCM.DRCON {
 			}
 
 			cw.StartParameterReadJob( descriptors, ParameterJobControl.Init );
-			bool sr							= false;
+			bool waitResult							= false;
 			if (isVLdialup == true)
 			{
-				sr = singleShotEvent.WaitOne( 90000, false );
+				waitResult = singleShotEvent.WaitOne( 90000, false );
 			}
 			else
 			{
-				sr = singleShotEvent.WaitOne( 10000, false );
+				waitResult = singleShotEvent.WaitOne( 10000, false );
 			}
-			if( sr )
+			if( waitResult )
 			{
 				remoteTriggeringCheckReady(jobStatus, jobDesc);
 			}
@@ -1674,16 +1674,16 @@ namespace DRAVEVIO.PCM.DRCON {
 					singleShotEvent.Reset();
 			
 					cw.StartParameterWriteJob( descriptors, ParameterJobControl.Init );
-					bool sr									= false;
+					bool waitResult									= false;
 					if (isVLdialup == true)
 					{
-						sr = singleShotEvent.WaitOne( 90000, false );
+						waitResult = singleShotEvent.WaitOne( 90000, false );
 					}
 					else
 					{
-						sr = singleShotEvent.WaitOne( 10000, false );
+						waitResult = singleShotEvent.WaitOne( 10000, false );
 					}
-					if( sr )
+					if( waitResult )
 					{
 						remoteTriggeringReady(jobStatus, jobDesc);
 					}
