@@ -76,7 +76,6 @@ namespace DRAVEVIO.PCM.DRCON {
 			} 
 			catch 
 			{
-				n = selectedNso;
 				n = null;
 			}
 
@@ -245,7 +244,7 @@ namespace DRAVEVIO.PCM.DRCON {
 		{
 			int 								mdescriptorCount	= 0;
 			PCMParameterDescription[]			mdescriptors;
-			String										comp			= "";
+			String										trigChannelParameter			= "";
 
 			cw = state.CommunicationWrapper;
 
@@ -302,13 +301,13 @@ namespace DRAVEVIO.PCM.DRCON {
 							// The name of the triggering channel is a parameter: analog channel c
 							// (1-based) maps to 225M(60+c-1) and digital channel c to
 							// 225M(40+c-1). Example: analog channel 3 gives 225M62.
-							comp = "225M" + (60 + this.header.TriggeringChannelA - 1).ToString();
-							mdescriptors[mdescriptorCount++]		= new PCMParameterDescription(comp);
+							trigChannelParameter = "225M" + (60 + this.header.TriggeringChannelA - 1).ToString();
+							mdescriptors[mdescriptorCount++]		= new PCMParameterDescription(trigChannelParameter);
 						}
 						else if (this.header.TriggeringChannelD != -1)
 						{
-							comp = "225M" + (40 + this.header.TriggeringChannelD - 1).ToString();
-							mdescriptors[mdescriptorCount++]		= new PCMParameterDescription(comp);
+							trigChannelParameter = "225M" + (40 + this.header.TriggeringChannelD - 1).ToString();
+							mdescriptors[mdescriptorCount++]		= new PCMParameterDescription(trigChannelParameter);
 						}
 						else
 						{
@@ -385,12 +384,12 @@ namespace DRAVEVIO.PCM.DRCON {
 						recordingInfo.RecordingNumber			= "1";
 						// Recording time in seconds = RecordingLength × TaskSamples / sampling
 						// frequency. Example: 100 × 4 / 1000 Hz = 0.4 s.
-						recordingInfo.TotalRecordingTime		= ((((decimal)header.RecordingLength*(decimal)this.header.TaskSamples)/(decimal)recordingInfo.SamplingFrequency)).ToString() + "s";
+						recordingInfo.TotalRecordingTime		= ((decimal)header.RecordingLength*this.header.TaskSamples/recordingInfo.SamplingFrequency).ToString() + "s";
 						if (header.TriggeringExternal != -1)
 						{
 							recordingInfo.TrigChannel				= "External";
 						}
-						else if (comp == "")
+						else if (trigChannelParameter == "")
 						{
 							try
 							{
@@ -407,7 +406,7 @@ namespace DRAVEVIO.PCM.DRCON {
 						}
 						else
 						{
-							recordingInfo.TrigChannel				= (string)parameterTable[comp];
+							recordingInfo.TrigChannel				= (string)parameterTable[trigChannelParameter];
 						}
 						recordingInfo.TrigDateTime				= header.TriggeringTime.ToString();
 						recordingInfo.PreTriggeringTimeSetting		= (string)parameterTable["225V5"] + "%";
@@ -416,10 +415,10 @@ namespace DRAVEVIO.PCM.DRCON {
 						recordingInfo.PostTriggeringTimeSetting		= (100 - int.Parse((string)parameterTable["225V5"])).ToString() + "%";
 						// Example: TriggeringPoint 25, TaskSamples 4, 1000 Hz gives 0.1 s before
 						// the trigger. With RecordingLength 100 it leaves 0.3 s after it.
-						decimal o									= ((decimal)this.header.TriggeringPoint*(decimal)this.header.TaskSamples)/recordingInfo.SamplingFrequency;
-						decimal p									= ((decimal)((header.RecordingLength - this.header.TriggeringPoint)*(decimal)this.header.TaskSamples)/(decimal)recordingInfo.SamplingFrequency);
-						recordingInfo.PreTriggeringTime				= o.ToString() + "s";
-						recordingInfo.PostTriggeringTime			= p.ToString() + "s";
+						decimal preTriggeringTime					= (decimal)this.header.TriggeringPoint*this.header.TaskSamples/recordingInfo.SamplingFrequency;
+						decimal postTriggeringTime					= (header.RecordingLength - this.header.TriggeringPoint)*(decimal)this.header.TaskSamples/recordingInfo.SamplingFrequency;
+						recordingInfo.PreTriggeringTime				= preTriggeringTime.ToString() + "s";
+						recordingInfo.PostTriggeringTime			= postTriggeringTime.ToString() + "s";
 
 						string	stationName	= "EMPTY";
 						try
@@ -741,30 +740,30 @@ namespace DRAVEVIO.PCM.DRCON {
 			// rounded half away from zero.
 			int		exp		= (sample & 0xF000) >> 12;
 			int		sign	= (sample & 0x0800);
-			int		foo		= (sample & 0x07FF);
+			int		mantissa	= (sample & 0x07FF);
 			int		res;
-			double	tod;
+			double	scaled;
 
 			if (sign == 0)
 			{
 				// Positive branch: value = 2^(exp-10) * (1 + mantissa/2048) * 1000. Example:
 				// 0x0A00 gives exp 0, mantissa 0x200 = 512, so 2^-10 * 1.25 * 1000 = 1.2207, which
 				// truncates to 1 after the +0.5.
-				tod		= Math.Pow(2,(exp - 10))*(foo/2048.0 + 1.0)*SCALING_FACTOR;
-				tod += 0.5;
+				scaled	= Math.Pow(2,(exp - 10))*(mantissa/2048.0 + 1.0)*SCALING_FACTOR;
+				scaled += 0.5;
 			}
 			else
 			{
 				// Negative branch: the mantissa is offset by -2.0, so values run from -2.0
 				// (mantissa 0) toward -1.0 (mantissa 2047). Subtracting 0.5 before the int cast
 				// rounds negatives away from zero, since the cast truncates toward zero.
-				tod		= Math.Pow(2,(exp - 10))*(foo/2048.0 - 2.0)*SCALING_FACTOR;
-				tod -= 0.5;
+				scaled	= Math.Pow(2,(exp - 10))*(mantissa/2048.0 - 2.0)*SCALING_FACTOR;
+				scaled -= 0.5;
 			}
 			
 			// The cast truncates toward zero, so the ±0.5 added above is what turns it into
 			// rounding. Removing either adjustment biases every sample by up to one unit.
-			res		= (int)tod;
+			res		= (int)scaled;
 
 			return res;
 		}
@@ -772,7 +771,7 @@ namespace DRAVEVIO.PCM.DRCON {
 		protected void decodeData(PCMFileDescription fd)
 		{
 			int						j, n, k, analog;
-			short					dch;
+			short					digitalWord;
 			bool					isOdd;
 			MemoryStream			mem		= new MemoryStream(fd.Bytes, 0, fd.Bytes.Length);
 			BinaryReader			rdr		= new BinaryReader(mem);
@@ -805,12 +804,12 @@ namespace DRAVEVIO.PCM.DRCON {
 				if (isOdd)
 					rdr.ReadInt16(); // The filler word
 
-				dch	= System.Net.IPAddress.NetworkToHostOrder(rdr.ReadInt16());
+				digitalWord	= System.Net.IPAddress.NetworkToHostOrder(rdr.ReadInt16());
 				// A block carries only one digital word. It is repeated TaskSamples times so the
 				// digital channels keep the same sample count as the analog channels.
 				for(k=0; k<this.header.TaskSamples;k++)
 				{
-					decodeDigitalSample(dch);
+					decodeDigitalSample(digitalWord);
 				}
 			}
 		}
@@ -860,7 +859,7 @@ namespace DRAVEVIO.PCM.DRCON {
 				string	softwareVersion			= "";
 			
 				softwareName					= tool.Name;
-				softwareVersion					= (tool as IPCMTool).GetType().Assembly.FullName;
+				softwareVersion					= tool.GetType().Assembly.FullName;
 				// The version is cut from the assembly full name between "Version=" and the next
 				// comma. Any failure leaves the COMTRADE software fields unset.
 				softwareVersion					= softwareVersion.Substring(softwareVersion.IndexOf("Version="));
@@ -1113,9 +1112,9 @@ namespace DRAVEVIO.PCM.DRCON {
 						// This branch runs on the second header read, after the data transfer.
 						// Only an extension recording triggers another data-file read.
 						int						bytes		= getRecordingLengthInBytes();
-						PCMFileDescription		headerFile		= new PCMFileDescription(FileType.MEDREC16_File, "27", bytes); 
+						PCMFileDescription		dataFile		= new PCMFileDescription(FileType.MEDREC16_File, "27", bytes);
 						cw.PCMFileJobReadyEventHandler	= new PCMFileJobReadyEvent(dataTransferReady);
-						FileJobStatus	s	= cw.StartFileReadJob(headerFile, bytes);
+						cw.StartFileReadJob(dataFile, bytes);
 					}
 					else
 					{
@@ -1124,15 +1123,15 @@ namespace DRAVEVIO.PCM.DRCON {
 				}
 				else
 				{
-					int						n		= int.Parse((string)this.parameterTable["225M15"]);
+					int						samplingRate	= int.Parse((string)this.parameterTable["225M15"]);
 					// The first sample lies before the trigger time by TriggeringPoint ×
 					// TaskSamples / sampling rate seconds. Example: 25 × 4 / 1000 = 0.1 s.
-					decimal					tsd		= ((decimal)(this.header.TriggeringPoint*(decimal)this.header.TaskSamples)/(decimal)n);
-					TimeStamp				tt		= this.header.TriggeringTime.Clone();
-					tt.subtract(tsd);
+					decimal					preTriggerSeconds	= (decimal)this.header.TriggeringPoint*this.header.TaskSamples/samplingRate;
+					TimeStamp				firstSampleTime	= this.header.TriggeringTime.Clone();
+					firstSampleTime.subtract(preTriggerSeconds);
 
 					comtrade.TriggerPointTimeStamp	= header.TriggeringTime;
-					comtrade.DataValueTimeStamp		= tt;
+					comtrade.DataValueTimeStamp		= firstSampleTime;
 
 					if (this.header.TriggeringChannelA != -1)
 					{
@@ -1148,10 +1147,10 @@ namespace DRAVEVIO.PCM.DRCON {
 					defineChannels();	
 
 					int						bytes			= getRecordingLengthInBytes();
-					PCMFileDescription		headerFile		= new PCMFileDescription(FileType.MEDREC16_File, "27", bytes);
+					PCMFileDescription		dataFile		= new PCMFileDescription(FileType.MEDREC16_File, "27", bytes);
 					cw.PCMFileJobReadyEventHandler	= new PCMFileJobReadyEvent(dataTransferReady);
 					cw.PCMFileJobStatusEventHandler	= new PCMFileJobStatusEvent(dataTransferStatus);
-					cw.StartFileReadJob(headerFile, bytes);
+					cw.StartFileReadJob(dataFile, bytes);
 				}
 			}
 			else
@@ -1367,41 +1366,41 @@ namespace DRAVEVIO.PCM.DRCON {
 			int						i, n;
 			// Same 57-entry layout as activateNextRecording. Index n ends on the last slot with
 			// 225M16.
-			PCMParameterDescription[]		params2		= new PCMParameterDescription[57];
+			PCMParameterDescription[]		descriptors		= new PCMParameterDescription[57];
 
 			n		= 0;
 			for(i=40; i<56; i++)
 			{
-				params2[n]		= new PCMParameterDescription("225M" + i);
+				descriptors[n]		= new PCMParameterDescription("225M" + i);
 				n++;
 			}
 			for(i=60; i<76; i++)
 			{
-				params2[n]		= new PCMParameterDescription("225M" + i);
+				descriptors[n]		= new PCMParameterDescription("225M" + i);
 				n++;
 			}
 			for(i=80; i<96; i++)
 			{
-				params2[n]		= new PCMParameterDescription("225M" + i);
+				descriptors[n]		= new PCMParameterDescription("225M" + i);
 				n++;
 			}
 			for(i=14; i<16; i++)
 			{
-				params2[n]		= new PCMParameterDescription("225M" + i);
+				descriptors[n]		= new PCMParameterDescription("225M" + i);
 				n++;
 			}
 			for(i=18; i<21; i++)
 			{
-				params2[n]		= new PCMParameterDescription("225M" + i);
+				descriptors[n]		= new PCMParameterDescription("225M" + i);
 				n++;
 			}
-			params2[n]		= new PCMParameterDescription("225M100");
+			descriptors[n]		= new PCMParameterDescription("225M100");
 			n++;
-			params2[n]		= new PCMParameterDescription("225M11");
+			descriptors[n]		= new PCMParameterDescription("225M11");
 			n++;
-			params2[n]		= new PCMParameterDescription("225M12");
+			descriptors[n]		= new PCMParameterDescription("225M12");
 			n++;
-			params2[n]		= new PCMParameterDescription("225M16");
+			descriptors[n]		= new PCMParameterDescription("225M16");
 			
 			cw.PCMParameterJobStatusEventHandler	= new PCMParameterJobStatusEvent(parameterStatus);
 			cw.PCMParameterJobReadyEventHandler		= new PCMParameterJobReadyEvent(defineParameters);
@@ -1428,7 +1427,7 @@ namespace DRAVEVIO.PCM.DRCON {
 			for (i=0; i<3; i++)
 			{
 				readEvent.Reset();
-				cw.StartParameterReadJob(params2, ParameterJobControl.Init);
+				cw.StartParameterReadJob(descriptors, ParameterJobControl.Init);
 				bool waitResult = false;
 				if (isVLdialup == true)
 				{
@@ -1446,7 +1445,7 @@ namespace DRAVEVIO.PCM.DRCON {
 						if (n > 0)
 						{
 							usedDigitalChannels = int.Parse((string)parameterTable["225M14"]);
-							comtrade.AddSamplingRate((double)int.Parse((string)parameterTable["225M15"]));
+							comtrade.AddSamplingRate(int.Parse((string)parameterTable["225M15"]));
 
 							comtrade.DeviceID			= (string)parameterTable["225M18"];
 							comtrade.LineFrequency		= double.Parse((string)parameterTable["225M19"]);
@@ -1493,10 +1492,9 @@ namespace DRAVEVIO.PCM.DRCON {
 				n <<= 1;
 			}
 
-			int						scalingFactor		= int.Parse((string)parameterTable["225M100"]);
+			int						unitMask			= int.Parse((string)parameterTable["225M100"]);
 
 			n				= 1;
-			digitalIndex	= 0;
 			for(i=0; i<16; i++)
 			{
 				// Bit i of header.UsedAnalogChannels enables the analog channel whose name is
@@ -1507,7 +1505,7 @@ namespace DRAVEVIO.PCM.DRCON {
 					AnalogChannel		chan			= new AnalogChannel();
 					j									= 60 + i;
 					chan.ChannelID						= (string)parameterTable["225M" + j];
-					chan.ChannelNumber					= digitalIndex + 1;
+					chan.ChannelNumber					= analogIndex + 1;
 					j									= 80 + i;
 					string str							= (string)parameterTable["225M" + j];
 					double multiplier;
@@ -1515,7 +1513,7 @@ namespace DRAVEVIO.PCM.DRCON {
 					{
 						multiplier						= double.Parse(str);
 					}
-					catch (Exception e)
+					catch (Exception)
 					{
 						// The multiplier text may use either decimal separator, depending on the
 						// device or the current culture. On a parse failure the separator is
@@ -1526,15 +1524,15 @@ namespace DRAVEVIO.PCM.DRCON {
 						else
 							str = str.Replace(",", ".");
 					}
-						multiplier						= double.Parse(str);
+					multiplier						= double.Parse(str);
 					// The configured multiplier is treated as an RMS value scaled by 1000.
-					// Multiplying by √2/1000 gives a peak factor. Example: 1000 becomes about
-					// 1.4142.
-					chan.ChannelMultiplier				= multiplier*Math.Sqrt(2)/1000;
+					// Multiplying by √2/SCALING_FACTOR gives a peak factor. Example: 1000 becomes
+					// about 1.4142.
+					chan.ChannelMultiplier				= multiplier*Math.Sqrt(2)/SCALING_FACTOR;
 				
 					// Bit i of 225M100 picks the unit of analog channel i: a set bit means current
 					// (A), a clear bit means voltage (kV).
-					if ((scalingFactor & n) != 0)
+					if ((unitMask & n) != 0)
 					{
 						chan.Unit			= "A";	
 					}
@@ -1544,7 +1542,7 @@ namespace DRAVEVIO.PCM.DRCON {
 					}
 				
 					comtrade.AddChannel(chan);	
-					digitalIndex++;
+					analogIndex++;
 				}
 				n <<= 1;
 			}	
@@ -1641,11 +1639,11 @@ namespace DRAVEVIO.PCM.DRCON {
 		{
 			if (status == ParameterJobStatus.OK)
 			{
-				int						j			= int.Parse((string)data[0].Value);
-				int						k			= int.Parse((string)data[1].Value);
+				int						maxRecordings		= int.Parse((string)data[0].Value);
+				int						storedRecordings	= int.Parse((string)data[1].Value);
 				// Manual triggering is allowed only while the stored count (225M16) is below
 				// 225M3. Otherwise OutOfSetting is reported without writing.
-				if (k < j)
+				if (storedRecordings < maxRecordings)
 				{
 
 					PCMParameterDescription[]		descriptors		= new PCMParameterDescription[1];
