@@ -1,5 +1,5 @@
 // Stand-in for the host framework: the namespaces that DRDispatcherMEDREC16.cs imports but from
-// which it uses no type. They are declared empty so that no first-commit line changes for them.
+// which it uses no type. They are declared empty, so that its using directives resolve.
 
 namespace DRAVEVIO.PCM.Data.DataObjectLayer { }
 namespace DRAVEVIO.PCM.Data.DataObjectLayer.Interface { }
