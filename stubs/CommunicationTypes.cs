@@ -162,11 +162,4 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 			}
 		}
 	}
-
-	/// <summary>
-	/// What a session's reservation of the device gives back.
-	/// </summary>
-	public class PCMReservationInfo
-	{
-	}
 }

@@ -31,10 +31,9 @@ namespace DRAVEVIO.PCM.Communication
 		/// <summary>
 		/// Opens a session on the relay of the selected object; the host address is not used.
 		/// </summary>
-		public PCMReservationInfo BeginSession(IPCMNavigatorStructureObject nso, string host, string client, string user)
+		public void BeginSession(IPCMNavigatorStructureObject nso, string host, string client, string user)
 		{
 			relay = new Medrec16Relay((string)nso.Dso.GetPropertyValue(RELAY_FOLDER_PROPERTY));
-			return new PCMReservationInfo();
 		}
 
 		/// <summary>
