@@ -153,10 +153,9 @@ namespace DRAVEVIO.PCM.Communication
 		/// <summary>
 		/// Reads a file from the relay, cut to the given bytes where more than 0.
 		/// </summary>
-		public FileJobStatus StartFileReadJob(PCMFileDescription fd, int bytes)
+		public void StartFileReadJob(PCMFileDescription fd, int bytes)
 		{
 			new Job(this, fd, bytes).Start();
-			return FileJobStatus.OK;
 		}
 
 		/// <summary>
